@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Management;
 using System.Reflection;
+using Exception = System.Exception;
 
 namespace Conferences
 {

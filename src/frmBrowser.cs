@@ -272,7 +272,7 @@ namespace Conferences
                 if (Properties.Settings.Default.useDebug)
                     Log.LogErrorLocal("browserwrapper1_DocumentCompleted - start: loading.html");
                 SetURL(pURL);
-                Application.DoEvents();
+                System.Windows.Forms.Application.DoEvents();
                 System.Threading.Thread.Sleep(10);
                 if (Properties.Settings.Default.useDebug)
                     Log.LogErrorLocal("browserwrapper1_DocumentCompleted - stop: loading.html");

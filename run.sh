@@ -1,0 +1,21 @@
+#!/usr/bin/env bash
+# bash run.sh test: installs what is missing, builds everything and runs the tests.
+# bash run.sh start: the same install and build, then PowerPoint's stand-in with the add-in.
+set -euo pipefail
+cd "$(dirname "$0")"
+packages="mono-devel libmono-system-windows-forms4.0-cil ca-certificates-mono xvfb xauth openssl"
+if ! dpkg -s $packages >/dev/null 2>&1; then
+  apt-get update
+  DEBIAN_FRONTEND=noninteractive apt-get install -y $packages
+fi
+display() { if [ -n "${DISPLAY:-}" ]; then "$@"; else xvfb-run -a -s "-screen 0 1280x800x24" "$@"; fi; }
+case "${1:-test}" in
+  test)
+    dotnet build tests/tests.csproj
+    runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+    display mono "$runner" tests/bin/Debug/net48/tests.dll -noshadow ;;
+  start)
+    dotnet build stubs/PowerPoint/PowerPoint.csproj
+    display mono stubs/PowerPoint/bin/Debug/net48/PowerPoint.exe ;;
+  *) echo "usage: bash run.sh test|start" >&2; exit 2 ;;
+esac
