@@ -11,6 +11,7 @@ fi
 display() { if [ -n "${DISPLAY:-}" ]; then "$@"; else xvfb-run -a -s "-screen 0 1280x800x24" "$@"; fi; }
 case "${1:-test}" in
   test)
+    bash stubs/server/setup.sh
     dotnet build tests/tests.csproj
     runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
     display mono "$runner" tests/bin/Debug/net48/tests.dll -noshadow ;;
