@@ -1,6 +1,8 @@
 #!/usr/bin/env bash
-# bash run.sh test: installs what is missing, builds everything and runs the tests.
-# bash run.sh start: the same install and build, then PowerPoint's stand-in with the add-in.
+# bash run.sh test: installs what is missing, starts the server stand-in (stubs/server),
+# builds everything and runs the tests.
+# bash run.sh start: the same install, server stand-in and build, then PowerPoint's stand-in
+# with the add-in.
 set -euo pipefail
 cd "$(dirname "$0")"
 packages="mono-devel libmono-system-windows-forms4.0-cil ca-certificates-mono xvfb xauth openssl"
@@ -9,9 +11,9 @@ if ! dpkg -s $packages >/dev/null 2>&1; then
   DEBIAN_FRONTEND=noninteractive apt-get install -y $packages
 fi
 display() { if [ -n "${DISPLAY:-}" ]; then "$@"; else xvfb-run -a -s "-screen 0 1280x800x24" "$@"; fi; }
+bash stubs/server/setup.sh
 case "${1:-test}" in
   test)
-    bash stubs/server/setup.sh
     dotnet build tests/tests.csproj
     runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
     display mono "$runner" tests/bin/Debug/net48/tests.dll -noshadow ;;

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
+// Windows Forms and GDI+ under Mono want one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Conferences.Tests
 {
     static class Ui
@@ -13,15 +16,16 @@ namespace Conferences.Tests
         /// </summary>
         public static List<Form> Run(Action action, Action<Form> onForm)
         {
-            List<Form> seen = new List<Form>();
+            List<Form> before = Application.OpenForms.Cast<Form>().ToList(), seen = new List<Form>();
             using (Timer timer = new Timer { Interval = 50 })
             {
                 timer.Tick += (sender, e) =>
                 {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !seen.Contains(f)).ToList())
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !before.Contains(f) && !seen.Contains(f)).ToList())
                     {
                         seen.Add(form);
-                        onForm(form);
+                        // Handled after this tick, so that a dialog it opens still gets ticks.
+                        form.BeginInvoke(onForm, form);
                     }
                 };
                 timer.Start();

@@ -321,6 +321,13 @@ namespace NetOffice.PowerPointApi
 
         public event Action ActivateRequested;
 
+        /// <summary>
+        /// For the host: the show moved to another slide, or to the end screen.
+        /// </summary>
+        public event Action Changed;
+
+        internal void RaiseChanged() => Changed?.Invoke();
+
         public void Activate()
         {
             Active = MsoTriState.msoTrue;
@@ -339,7 +346,13 @@ namespace NetOffice.PowerPointApi
         }
 
         public Slide Slide => window.presentation.Slides[slideIndex];
-        public PpSlideShowState State { get; private set; } = PpSlideShowState.ppSlideShowRunning;
+        PpSlideShowState state = PpSlideShowState.ppSlideShowRunning;
+
+        public PpSlideShowState State
+        {
+            get => state;
+            private set { state = value; window.RaiseChanged(); }
+        }
         public int Zoom => 100;
 
         public void GotoSlide(int index)
