@@ -2,7 +2,8 @@
 # Sets this machine up for the server stand-in and starts it, as root; safe to run twice.
 # - makes a certificate authority and a certificate for slides.example and releases.example in
 #   stubs/server/cert (openssl; nothing committed), and trusts the authority system-wide with
-#   update-ca-certificates, which with ca-certificates-mono also feeds Mono's store;
+#   update-ca-certificates, which with ca-certificates-mono also feeds Mono's store (a new
+#   name each time, as Mono keeps an authority it has seen under its name);
 # - maps both names to 127.0.0.1 in /etc/hosts;
 # - builds and starts the server on 127.0.0.1:443 in the background (log: cert/server.log),
 #   and waits until it answers.
@@ -13,7 +14,7 @@ grep -q ' slides.example' /etc/hosts || echo '127.0.0.1 slides.example releases.
 curl -sf "$feed" >/dev/null && exit 0
 if [ ! -f cert/server.crt ]; then
   mkdir -p cert
-  openssl req -x509 -newkey rsa:2048 -nodes -days 365 -subj "/CN=Conferences stand-in CA" \
+  openssl req -x509 -newkey rsa:2048 -nodes -days 365 -subj "/CN=Conferences stand-in CA $(date +%s)" \
     -keyout cert/ca.key -out cert/ca.crt 2>/dev/null
   openssl req -newkey rsa:2048 -nodes -subj "/CN=slides.example" -keyout cert/server.key -out cert/server.csr 2>/dev/null
   printf 'subjectAltName=DNS:slides.example,DNS:releases.example\n' > cert/san.ext
