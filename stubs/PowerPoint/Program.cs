@@ -49,7 +49,11 @@ namespace PowerPoint
             {
                 RibbonControl control = new RibbonControl { Id = (string)button.Attribute("id") };
                 Image image = (Image)Callback((string)customUI.Attribute("loadImage"), (string)button.Attribute("image"));
-                Button b = RibbonButton((string)button.Attribute("label"), image, () => Callback((string)button.Attribute("onAction"), control));
+                Button b = RibbonButton((string)button.Attribute("label"), image, () =>
+                {
+                    Callback((string)button.Attribute("onAction"), control);
+                    RefreshSlides(((PowerPointApi.Slide)app.ActiveWindow.View.Slide ?? Current)?.SlideIndex - 1 ?? 0);
+                });
                 b.Name = control.Id;
                 b.Visible = button.Attribute("getVisible") == null || (bool)Callback((string)button.Attribute("getVisible"), control);
                 ribbon.Controls.Add(b);
@@ -84,12 +88,7 @@ namespace PowerPoint
             return button;
         }
 
-        object Callback(string name, object argument)
-        {
-            object result = addin.GetType().GetMethod(name).Invoke(addin, new[] { argument });
-            RefreshSlides(((PowerPointApi.Slide)app.ActiveWindow.View.Slide ?? Current)?.SlideIndex - 1 ?? 0);
-            return result;
-        }
+        object Callback(string name, object argument) => addin.GetType().GetMethod(name).Invoke(addin, new[] { argument });
 
         void RefreshSlides(int selected)
         {
