@@ -11,7 +11,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 feed=https://releases.example/releases.xml
 grep -q ' slides.example' /etc/hosts || echo '127.0.0.1 slides.example releases.example' >> /etc/hosts
-curl -sf "$feed" >/dev/null && exit 0
+trusted=/usr/local/share/ca-certificates/conferences-stand-in.crt
 if [ ! -f cert/server.crt ]; then
   mkdir -p cert
   openssl req -x509 -newkey rsa:2048 -nodes -days 365 -subj "/CN=Conferences stand-in CA $(date +%s)" \
@@ -20,9 +20,13 @@ if [ ! -f cert/server.crt ]; then
   printf 'subjectAltName=DNS:slides.example,DNS:releases.example\n' > cert/san.ext
   openssl x509 -req -in cert/server.csr -CA cert/ca.crt -CAkey cert/ca.key -CAcreateserial -days 365 \
     -extfile cert/san.ext -out cert/server.crt 2>/dev/null
-  cp cert/ca.crt /usr/local/share/ca-certificates/conferences-stand-in.crt
+fi
+# Another checkout may have put its own authority there since.
+if ! cmp -s cert/ca.crt "$trusted"; then
+  cp cert/ca.crt "$trusted"
   update-ca-certificates >/dev/null
 fi
+curl -sf "$feed" >/dev/null && exit 0
 dotnet build -v q -nologo server.csproj >/dev/null
 nohup dotnet bin/Debug/net10.0/server.dll "$PWD/cert/server.crt" "$PWD/cert/server.key" > cert/server.log 2>&1 &
 for _ in $(seq 60); do curl -sf "$feed" >/dev/null && exit 0; sleep 1; done
