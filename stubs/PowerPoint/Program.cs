@@ -52,9 +52,8 @@ namespace PowerPoint
                 Button b = RibbonButton((string)button.Attribute("label"), image, () =>
                 {
                     Callback((string)button.Attribute("onAction"), control);
-                    RefreshSlides(((PowerPointApi.Slide)app.ActiveWindow.View.Slide ?? Current)?.SlideIndex - 1 ?? 0);
+                    RefreshSlides(((PowerPointApi.Slide)app.ActiveWindow.View.Slide).SlideIndex - 1);
                 });
-                b.Name = control.Id;
                 b.Visible = button.Attribute("getVisible") == null || (bool)Callback((string)button.Attribute("getVisible"), control);
                 ribbon.Controls.Add(b);
             }
