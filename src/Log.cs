@@ -84,9 +84,12 @@ namespace Conferences
             // Only the first WMI row's Caption is used; the result is empty when WMI returns no
             // rows.
             System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem");
-            foreach (ManagementObject os in searcher.Get())
+            using (searcher)
+            using (ManagementObjectCollection rows = searcher.Get())
+            foreach (ManagementObject os in rows)
             {
-                result = os["Caption"].ToString();
+                using (os)
+                    result = os["Caption"].ToString();
                 break;
             }
             return result;

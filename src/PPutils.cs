@@ -136,9 +136,8 @@ namespace Conferences
         {
             try
             {
-                // The centre is relative to the shape's width only, and shape.Left is not added.
-                // Boxes are centred as if the shape started at the slide's left edge.
-                int centerX = (int)(shape.Width / 2f);
+                // The boxes are centred on the shape's horizontal middle on the slide.
+                int centerX = (int)(shape.Left + shape.Width / 2f);
                 int centerY = (int)(shape.Height / 2f);
 
                 //Title
@@ -272,10 +271,11 @@ namespace Conferences
 
             foreach (string word in words)
             {
-                // The match may fall anywhere in the word, but the cut is always wordToFind.Length
-                // from the word's start. "cnf-abc" yields "abc", while "xcnf-abc" yields "-abc".
-                if (word.IndexOf(wordToFind, StringComparison.CurrentCultureIgnoreCase) >= 0)
-                    return word.Substring(wordToFind.Length);
+                // The match may fall anywhere in the word; the code is what follows it. "cnf-abc"
+                // and "(cnf-abc" both yield "abc".
+                int index = word.IndexOf(wordToFind, StringComparison.CurrentCultureIgnoreCase);
+                if (index >= 0)
+                    return word.Substring(index + wordToFind.Length);
             }
             return "";
         }

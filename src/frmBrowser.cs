@@ -254,7 +254,7 @@ namespace Conferences
             else
             {
                 // Zoom is a percentage, so 75 becomes 0.75.
-                double factor = (double)PPutils.powerpointApplication.ActivePresentation.SlideShowWindow.View.Zoom / 100;
+                double factor = (double)presentation.SlideShowWindow.View.Zoom / 100;
 
                 Left = (int)(PPutils.presRect.Left * PPutils.Xdpi / 72 + factor * placeholderRect.Left * PPutils.Xdpi / 72.0 * PPutils.scallingFactor);
                 Top = (int)(PPutils.presRect.Top * PPutils.Ydpi / 72 + factor * placeholderRect.Top * PPutils.Ydpi / 72.0 * PPutils.scallingFactor);
@@ -415,7 +415,9 @@ namespace Conferences
                 byte[] buffer = new Byte[32];
                 int timeout = 2000;
                 PingOptions pingOptions = new PingOptions();
-                PingReply reply = ping.Send(hostNameOrAddress, timeout, buffer, pingOptions);
+                PingReply reply;
+                using (ping)
+                    reply = ping.Send(hostNameOrAddress, timeout, buffer, pingOptions);
 
                 if (Properties.Settings.Default.useDebug)
                     Log.LogErrorLocal("CheckSite - stop; address: " + address);
@@ -473,9 +475,8 @@ namespace Conferences
                         PPutils.manual = false;
                         PPutils.noAdvance = true; // cause of double fired SlideEnd from PPoint
                         PPutils.runscript = true;
-                        // SlideShowWindows is 1-based, and Slides.Count is the index of the last
-                        // slide.
-                        PPutils.powerpointApplication.SlideShowWindows[1].View.GotoSlide(presentation.Slides.Count);
+                        // Slides.Count is the index of the last slide.
+                        presentation.SlideShowWindow.View.GotoSlide(presentation.Slides.Count);
                     }
                     else
                     {

@@ -46,7 +46,7 @@ namespace Conferences
                 if (pres == null)
                 {
                     pres = app.Presentations.Add(MsoTriState.msoTrue);
-                    slide = pres.Slides[pres.Slides.Count];
+                    slide = pres.Slides.Add(pres.Slides.Count + 1, PpSlideLayout.ppLayoutBlank);
                     msg = "A new slide was inserted at the end of the current presentation.";
                 }
                 else if (app.ActiveWindow.Selection.Type == PpSelectionType.ppSelectionNone)

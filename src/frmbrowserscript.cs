@@ -109,7 +109,9 @@ namespace Conferences
         byte[] buffer = new byte[32];
         int timeout = 2000;
         PingOptions pingoption = new PingOptions();
-        PingReply reply = pinger.Send(hostname, timeout, buffer, pingoption);
+        PingReply reply;
+        using (pinger)
+          reply = pinger.Send(hostname, timeout, buffer, pingoption);
         return (reply.Status == IPStatus.Success);
       }
       catch(Exception e)

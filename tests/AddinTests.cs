@@ -60,8 +60,7 @@ namespace Conferences.Tests
         public void Insert_adds_a_live_content_slide_after_the_selected_one()
         {
             pres.Slides[1].Select();
-
-            var forms = Ui.Run(() => Callback("btnInsertSlide", "onAction"), form =>
+            Func<System.Collections.Generic.List<Form>> insert = () => Ui.Run(() => Callback("btnInsertSlide", "onAction"), form =>
             {
                 if (form is frmURL)
                 {
@@ -72,6 +71,8 @@ namespace Conferences.Tests
                     form.Close();
             });
 
+            var forms = insert();
+
             Assert.Equal(2, forms.Count);
             Assert.Equal(4, pres.Slides.Count);
             PowerPointApi.Slide slide = pres.Slides[2];
@@ -80,6 +81,11 @@ namespace Conferences.Tests
             Assert.Equal(Color.LightGray.ToArgb(), rectangle.Fill.ForeColor.RGB);
             Assert.StartsWith("Audience questions", slide.Shapes[4].TextFrame.TextRange.Text);
             Assert.EndsWith("<cnf>QA42</cnf>", Notes(slide).Text);
+
+            // With no presentation open, a new one is made and takes the slide.
+            PowerPointApi.Application empty = new PowerPointApi.Application();
+            insert();
+            Assert.Equal(1, empty.Presentations[1].Slides.Count);
         }
 
         [Fact]
