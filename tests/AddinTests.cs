@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
@@ -60,7 +61,7 @@ namespace Conferences.Tests
         public void Insert_adds_a_live_content_slide_after_the_selected_one()
         {
             pres.Slides[1].Select();
-            Func<System.Collections.Generic.List<Form>> insert = () => Ui.Run(() => Callback("btnInsertSlide", "onAction"), form =>
+            Func<List<Form>> insert = () => Ui.Run(() => Callback("btnInsertSlide", "onAction"), form =>
             {
                 if (form is frmURL)
                 {
