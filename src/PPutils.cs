@@ -141,7 +141,7 @@ namespace Conferences
                 int centerY = (int)(shape.Height / 2f);
 
                 //Title
-                PowerPointApi.Shape txtBox = ((PowerPointApi._Slide)slide).Shapes.AddTextbox(OfficeApi.Enums.MsoTextOrientation.msoTextOrientationHorizontal, 0f, shape.Top + 30, 500f, 100f);
+                PowerPointApi.Shape txtBox = slide.Shapes.AddTextbox(OfficeApi.Enums.MsoTextOrientation.msoTextOrientationHorizontal, 0f, shape.Top + 30, 500f, 100f);
                 txtBox.TextFrame.TextRange.Text = "Live Content Slide";
                 // The box must size itself to the text first, so Width is final before it is used
                 // to centre the box on the next lines.
@@ -154,7 +154,7 @@ namespace Conferences
                 txtBox.Left = (centerX - txtBox.Width / 2);
 
                 //Instruction
-                txtBox = ((PowerPointApi._Slide)slide).Shapes.AddTextbox(OfficeApi.Enums.MsoTextOrientation.msoTextOrientationHorizontal, 0f, shape.Top + 55, 500f, 100f);
+                txtBox = slide.Shapes.AddTextbox(OfficeApi.Enums.MsoTextOrientation.msoTextOrientationHorizontal, 0f, shape.Top + 55, 500f, 100f);
                 txtBox.TextFrame.TextRange.Text = "When playing as a slideshow, this slide will display live content";
                 txtBox.TextFrame.AutoSize = PpAutoSize.ppAutoSizeShapeToFitText;
                 txtBox.TextFrame.WordWrap = OfficeApi.Enums.MsoTriState.msoFalse;
@@ -182,7 +182,7 @@ namespace Conferences
                 {
                     // This box is inset 100 units on each side, so a shape narrower or shorter
                     // than 200 units gives a negative size.
-                    txtBox = ((PowerPointApi._Slide)slide).Shapes.AddTextbox(OfficeApi.Enums.MsoTextOrientation.msoTextOrientationHorizontal, shape.Left + 100, shape.Top + 100, shape.Width - 200, shape.Height - 200);
+                    txtBox = slide.Shapes.AddTextbox(OfficeApi.Enums.MsoTextOrientation.msoTextOrientationHorizontal, shape.Left + 100, shape.Top + 100, shape.Width - 200, shape.Height - 200);
                     txtBox.TextFrame.WordWrap = OfficeApi.Enums.MsoTriState.msoTrue;
                     txtBox.TextFrame.TextRange.ParagraphFormat.Alignment = NetOffice.PowerPointApi.Enums.PpParagraphAlignment.ppAlignCenter;
                     txtBox.TextFrame.TextRange.Font.Bold = OfficeApi.Enums.MsoTriState.msoTrue;
@@ -218,9 +218,9 @@ namespace Conferences
                     MessageBox.Show("There is no XML data available for this slide.", "Conferences i/o", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
 
-                ((PowerPointApi._Slide)slide).NotesPage.Shapes.Placeholders[2].TextFrame.TextRange.InsertAfter(string.Format("This is a live content slide. When playing this presentation as a slideshow, and as long as the Conferences i/ o Windows PowerPoint Add - In is installed, this slide will be where live content appears. Please leave the following Slide Code tag in place: <cnf>{0}</cnf>.", fileURL));
-                ((PowerPointApi._Slide)slide).NotesPage.Shapes.Placeholders[2].TextFrame.TextRange.InsertAfter(System.Environment.NewLine);
-                ((PowerPointApi._Slide)slide).NotesPage.Shapes.Placeholders[2].TextFrame.TextRange.InsertAfter(string.Format("<cnf>{0}</cnf>", fileURL));
+                slide.NotesPage.Shapes.Placeholders[2].TextFrame.TextRange.InsertAfter(string.Format("This is a live content slide. When playing this presentation as a slideshow, and as long as the Conferences i/ o Windows PowerPoint Add - In is installed, this slide will be where live content appears. Please leave the following Slide Code tag in place: <cnf>{0}</cnf>.", fileURL));
+                slide.NotesPage.Shapes.Placeholders[2].TextFrame.TextRange.InsertAfter(System.Environment.NewLine);
+                slide.NotesPage.Shapes.Placeholders[2].TextFrame.TextRange.InsertAfter(string.Format("<cnf>{0}</cnf>", fileURL));
             }
             catch (Exception ex)
             {
@@ -283,7 +283,7 @@ namespace Conferences
         {
             try
             {
-                PowerPointApi.SlideRange notePage = ((PowerPointApi._Slide)slide).NotesPage;
+                PowerPointApi.SlideRange notePage = slide.NotesPage;
                 foreach (PowerPointApi.Shape shape in notePage.Shapes)
                 {
                     if (shape.Type == OfficeApi.Enums.MsoShapeType.msoPlaceholder)
@@ -349,7 +349,7 @@ namespace Conferences
 
         private static PowerPointApi.Shape GetPlaceholder(PowerPointApi.Slide slide)
         {
-            foreach (PowerPointApi.Shape shape in ((PowerPointApi._Slide)slide).Shapes)
+            foreach (PowerPointApi.Shape shape in slide.Shapes)
             {
                 if ((shape.Type == NetOffice.OfficeApi.Enums.MsoShapeType.msoAutoShape
                   || shape.Type == NetOffice.OfficeApi.Enums.MsoShapeType.msoPicture)

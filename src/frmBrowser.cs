@@ -103,7 +103,7 @@ namespace Conferences
 
                 // timer1 starts only when the overlay opens on the last slide. There it watches
                 // for the show going to a black screen or ending.
-                activeSlideIndex = ((Slide)presentation.SlideShowWindow.View.Slide).SlideIndex;
+                activeSlideIndex = presentation.SlideShowWindow.View.Slide.SlideIndex;
                 if (presentation.Slides.Count == presentation.SlideShowWindow.View.Slide.SlideIndex)
                 {
                     timer1.Enabled = true;
@@ -333,7 +333,7 @@ namespace Conferences
                 if (Properties.Settings.Default.useDebug)
                     Log.LogErrorLocal("RunScriptParam - stop; scriptName: " + scriptName);
 
-                if (!(obj == null))
+                if (obj != null)
                     return obj.ToString();
                 else
                     return String.Empty;
@@ -371,7 +371,7 @@ namespace Conferences
                 // content.
                 if (Properties.Settings.Default.usePing)
                 {
-                    if (this.CheckSite(strNavigateTo) == true)
+                    if (this.CheckSite(strNavigateTo))
                     {
                         this.Navigate(strNavigateTo);
                     }

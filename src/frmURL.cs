@@ -40,7 +40,7 @@ namespace Conferences
                 Slide slide = null;
                 string msg = "";
 
-                app = (NetOffice.PowerPointApi.Application)NetOffice.PowerPointApi.Application.GetActiveInstance();
+                app = NetOffice.PowerPointApi.Application.GetActiveInstance();
                 pres = app.ActivePresentation;
 
                 if (pres == null)
@@ -75,7 +75,7 @@ namespace Conferences
                 shpButtonEdit.Line.ForeColor.RGB = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.DarkGray).ToArgb();
                 shpButtonEdit.Line.Weight = 2;
 
-                PPutils.AddNote(slide, this.txtURL.Text.ToString(), shpButtonEdit);
+                PPutils.AddNote(slide, this.txtURL.Text, shpButtonEdit);
 
                 MessageBox.Show(msg);
             }

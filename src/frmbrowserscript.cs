@@ -27,7 +27,7 @@ namespace Conferences
     {
       switch (m.Msg)
       {
-        case (int)WindowsMessages.WM_MOUSEACTIVATE:
+        case WindowsMessages.WM_MOUSEACTIVATE:
           m.Result = (IntPtr)WindowsMessages.MA_NOACTIVATE;
           return;
       }

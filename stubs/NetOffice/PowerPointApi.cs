@@ -98,18 +98,18 @@ namespace NetOffice.PowerPointApi
         public Shapes Shapes { get; } = new Shapes();
     }
 
-    public class _Slide : SlideRange
+    public class Slide : SlideRange
     {
         internal readonly Presentation presentation;
 
-        internal _Slide(Presentation presentation)
+        internal Slide(Presentation presentation)
         {
             this.presentation = presentation;
             NotesPage.Shapes.AddPlaceholder(PpPlaceholderType.ppPlaceholderTitle);
             NotesPage.Shapes.AddPlaceholder(PpPlaceholderType.ppPlaceholderBody);
         }
 
-        public int SlideIndex => presentation.Slides.items.IndexOf((Slide)this) + 1;
+        public int SlideIndex => presentation.Slides.items.IndexOf(this) + 1;
         public SlideRange NotesPage { get; } = new SlideRange();
 
         public void Select()
@@ -117,11 +117,6 @@ namespace NetOffice.PowerPointApi
             presentation.application.ActiveWindow.View.Slide = this;
             presentation.application.ActiveWindow.Selection.Type = PpSelectionType.ppSelectionSlides;
         }
-    }
-
-    public class Slide : _Slide
-    {
-        internal Slide(Presentation presentation) : base(presentation) { }
     }
 
     public class Shapes : COMCollection<Shape>
