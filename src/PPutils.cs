@@ -41,18 +41,16 @@ namespace Conferences
 
             // The "failed" value marks a download that threw. A feed whose body is literally
             // "failed" would be treated the same way.
-            string url = string.Format("{0}", releasesURL);
             System.Net.WebClient wb1 = new WebClientWithTimeout();
             string data1 = "failed";
             try
             {
                 try
                 {
-                    data1 = wb1.DownloadString(url);
+                    data1 = wb1.DownloadString(releasesURL);
                 }
-                catch (System.Exception ex)
+                catch (System.Exception)
                 {
-                    string msg = ex.Message;
                 }
                 if (data1 != "failed")
                 {
@@ -116,9 +114,6 @@ namespace Conferences
                         }
                     }
                 }
-                else
-                {
-                }
             }
             catch (System.Exception ex)
             {
@@ -138,7 +133,6 @@ namespace Conferences
             {
                 // The boxes are centred on the shape's horizontal middle on the slide.
                 int centerX = (int)(shape.Left + shape.Width / 2f);
-                int centerY = (int)(shape.Height / 2f);
 
                 //Title
                 PowerPointApi.Shape txtBox = slide.Shapes.AddTextbox(OfficeApi.Enums.MsoTextOrientation.msoTextOrientationHorizontal, 0f, shape.Top + 30, 500f, 100f);
@@ -174,9 +168,8 @@ namespace Conferences
                 {
                     data1 = wb1.DownloadString(url);
                 }
-                catch (System.Exception ex)
+                catch (System.Exception)
                 {
-                    string msg = ex.Message;
                 }
                 if (data1 != "failed")
                 {

@@ -62,9 +62,8 @@ namespace Conferences
         // Returns an empty string on any failure, including no document or a null script result.
         return webBrowser1.Document.InvokeScript(scriptName).ToString();
       }
-      catch (Exception ex)
+      catch (Exception)
       {
-        String x = ex.Message;
         return string.Empty;
       }
     }
@@ -114,9 +113,8 @@ namespace Conferences
           reply = pinger.Send(hostname, timeout, buffer, pingoption);
         return (reply.Status == IPStatus.Success);
       }
-      catch(Exception e)
+      catch(Exception)
       {
-        String x = e.Message;
         return false;
       }
     }
