@@ -30,13 +30,10 @@ namespace Conferences
         /// </summary>
         protected override void DefWndProc(ref Message m)
         {
-            const int WM_MOUSEACTIVATE = 0x0021;
-            const int MA_NOACTIVATE = 0x0003;
-
             switch (m.Msg)
             {
-                case WM_MOUSEACTIVATE:
-                    m.Result = (IntPtr)MA_NOACTIVATE;
+                case WindowsMessages.WM_MOUSEACTIVATE:
+                    m.Result = (IntPtr)WindowsMessages.MA_NOACTIVATE;
                     break;
                 default:
                     // Call base class WndProc method
@@ -356,7 +353,7 @@ namespace Conferences
         {
             try
             {
-                string strNavigateTo = String.Format("{0}{1}", "https://slides.example/", url.Trim());
+                string strNavigateTo = String.Format("{0}{1}", PPutils.baseURL, url.Trim());
 
                 strNavigateTo = String.Format("{0}?{1}&{2}&{3}",
                     strNavigateTo, "platform=windows",
