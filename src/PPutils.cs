@@ -41,35 +41,35 @@ namespace Conferences
 
             // The "failed" value marks a download that threw. A feed whose body is literally
             // "failed" would be treated the same way.
-            System.Net.WebClient wb1 = new WebClientWithTimeout();
-            string data1 = "failed";
+            System.Net.WebClient webClient = new WebClientWithTimeout();
+            string data = "failed";
             try
             {
                 try
                 {
-                    data1 = wb1.DownloadString(releasesURL);
+                    data = webClient.DownloadString(releasesURL);
                 }
                 catch (System.Exception)
                 {
                 }
-                if (data1 != "failed")
+                if (data != "failed")
                 {
-                    System.Xml.XmlDocument xmlDoc1 = new System.Xml.XmlDocument();
+                    System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
                     // With a null resolver, no external DTDs or entities are fetched while the
                     // downloaded XML is parsed.
-                    xmlDoc1.XmlResolver = null;
-                    xmlDoc1.LoadXml(data1);
-                    System.Xml.XmlNodeList list1;
+                    xmlDoc.XmlResolver = null;
+                    xmlDoc.LoadXml(data);
+                    System.Xml.XmlNodeList nodes;
 
                     //catch error
-                    list1 = xmlDoc1.GetElementsByTagName("Error");
+                    nodes = xmlDoc.GetElementsByTagName("Error");
                     // If the feed contains an Error element, an empty string is returned. The
                     // assembled message is not used outside this block.
-                    if (list1.Count > 0)
+                    if (nodes.Count > 0)
                     {
                         string errorMSG = "Update XML error";
                         errorMSG += System.Environment.NewLine;
-                        foreach (System.Xml.XmlNode node in list1)
+                        foreach (System.Xml.XmlNode node in nodes)
                         {
                             foreach (System.Xml.XmlNode child in node)
                             {
@@ -92,8 +92,8 @@ namespace Conferences
                         // The values are taken in document order, and the first "version" child
                         // ends the search. So description and link are stored only if they come
                         // before version in that release; later releases are never read.
-                        list1 = xmlDoc1.GetElementsByTagName("release");
-                        foreach (System.Xml.XmlNode node in list1)
+                        nodes = xmlDoc.GetElementsByTagName("release");
+                        foreach (System.Xml.XmlNode node in nodes)
                         {
                             foreach (System.Xml.XmlNode child in node)
                             {
@@ -161,17 +161,17 @@ namespace Conferences
                 // The code is trimmed for the info request, but the untrimmed code is written into
                 // the notes tag.
                 string url = string.Format("{0}{1}/info", PPutils.baseURL, fileURL.Trim());
-                System.Net.WebClient wb1 = new WebClientWithTimeout();
-                string data1 = "failed";
+                System.Net.WebClient webClient = new WebClientWithTimeout();
+                string data = "failed";
 
                 try
                 {
-                    data1 = wb1.DownloadString(url);
+                    data = webClient.DownloadString(url);
                 }
                 catch (System.Exception)
                 {
                 }
-                if (data1 != "failed")
+                if (data != "failed")
                 {
                     // This box is inset 100 units on each side, so a shape narrower or shorter
                     // than 200 units gives a negative size.
@@ -184,13 +184,13 @@ namespace Conferences
                     txtBox.Line.ForeColor.RGB = Color.Black.ToArgb();
                     txtBox.Line.Visible = OfficeApi.Enums.MsoTriState.msoTrue;
 
-                    System.Xml.XmlDocument xmlDoc1 = new System.Xml.XmlDocument();
-                    xmlDoc1.XmlResolver = null;
-                    xmlDoc1.LoadXml(data1);
-                    System.Xml.XmlNodeList list1;
+                    System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
+                    xmlDoc.XmlResolver = null;
+                    xmlDoc.LoadXml(data);
+                    System.Xml.XmlNodeList nodes;
 
-                    list1 = xmlDoc1.GetElementsByTagName("value");
-                    foreach (System.Xml.XmlNode node in list1)
+                    nodes = xmlDoc.GetElementsByTagName("value");
+                    foreach (System.Xml.XmlNode node in nodes)
                     {
                         // Only value elements whose direct parent is a label element are shown,
                         // one per line.

@@ -53,7 +53,7 @@ namespace Conferences
         /// This flag alternates on each PreviewKeyDown. The show moves only on events that find it
         /// false, so of two consecutive key events only the first moves the slide.
         /// </summary>
-        bool browserwrapper1PreviewKeyDown = false;
+        bool skipNextKeyDown = false;
 
         const string errorFileName = "connection-error.html";
         const string loadingFileName = "loading.html";
@@ -70,19 +70,19 @@ namespace Conferences
         private System.ComponentModel.IContainer components = null;
 
         /// <summary>
-        /// plplaceholderRect is in slide points; Rectangle.Empty makes SetSize use the precomputed
-        /// PPutils position instead. plURL is the short code that SetURL appends to the base
+        /// placeholder is in slide points; Rectangle.Empty makes SetSize use the precomputed
+        /// PPutils position instead. slideCode is the short code that SetURL appends to the base
         /// address.
         /// </summary>
-        public frmBrowser(Rectangle plplaceholderRect, String plURL)
+        public frmBrowser(Rectangle placeholder, String slideCode)
         {
             //
             // Required for Windows Form Designer support
             //
             InitializeComponent();
             //
-            placeholderRect = plplaceholderRect;
-            pURL = plURL;
+            placeholderRect = placeholder;
+            pURL = slideCode;
 
             browserwrapper1.ScriptErrorsSuppressed = true;
 
@@ -113,8 +113,8 @@ namespace Conferences
                 {
                     // The loading page is read from the add-in's own folder. Its completion, like
                     // that of about:blank, is what triggers SetURL with the real address.
-                    string strTempPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-                    this.browserwrapper1.Url = new System.Uri($"file:///{strTempPath}/{loadingFileName}");
+                    string addinFolder = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                    this.browserwrapper1.Url = new System.Uri($"file:///{addinFolder}/{loadingFileName}");
                 } else
                 {
                     this.browserwrapper1.Navigate("about:blank");
@@ -204,13 +204,13 @@ namespace Conferences
                 case Keys.Left:
                 case Keys.Up:
                 case Keys.P:
-                    if (browserwrapper1PreviewKeyDown)
+                    if (skipNextKeyDown)
                     {
-                        browserwrapper1PreviewKeyDown = false;
+                        skipNextKeyDown = false;
                     }
                     else
                     {
-                        browserwrapper1PreviewKeyDown = true;
+                        skipNextKeyDown = true;
                         // The flag is set before Previous(), so it is already true while the move
                         // is processed.
                         PPutils.goToPreviousSlide = true;
@@ -220,13 +220,13 @@ namespace Conferences
                     break;
 
                 default:
-                    if (browserwrapper1PreviewKeyDown)
+                    if (skipNextKeyDown)
                     {
-                        browserwrapper1PreviewKeyDown = false;
+                        skipNextKeyDown = false;
                     }
                     else
                     {
-                        browserwrapper1PreviewKeyDown = true;
+                        skipNextKeyDown = true;
                         presentation.SlideShowWindow.View.Next();
                         PPutils.skipSecondEvent = false;
                     }
@@ -374,10 +374,10 @@ namespace Conferences
                     }
                     else
                     {
-                        string strTempPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                        string addinFolder = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                         // Assigning Url raises another DocumentCompleted and another SetURL.
                         // Comparing first ends that chain once the error page is already shown.
-                        if (this.browserwrapper1.Url != new System.Uri($"file:///{strTempPath}/{errorFileName}")) this.browserwrapper1.Url = new System.Uri($"file:///{strTempPath}/{errorFileName}");
+                        if (this.browserwrapper1.Url != new System.Uri($"file:///{addinFolder}/{errorFileName}")) this.browserwrapper1.Url = new System.Uri($"file:///{addinFolder}/{errorFileName}");
                     }
                 }
                 else

@@ -56,9 +56,9 @@ namespace Conferences
                 }
                 else
                 {
-                    int _insertAt = ((Slide)app.ActiveWindow.View.Slide).SlideIndex + 1;
-                    slide = pres.Slides.Add(_insertAt, PpSlideLayout.ppLayoutBlank);
-                    msg = String.Format("A new slide was inserted in position {0} of the current presentation.", _insertAt);
+                    int insertAt = ((Slide)app.ActiveWindow.View.Slide).SlideIndex + 1;
+                    slide = pres.Slides.Add(insertAt, PpSlideLayout.ppLayoutBlank);
+                    msg = String.Format("A new slide was inserted in position {0} of the current presentation.", insertAt);
                 }
 
                 slide.Select();
@@ -68,14 +68,14 @@ namespace Conferences
                 // 14, Top = 8, width 931 and height 523 after truncation.
                 int ShapeLeft = (int)(pres.PageSetup.SlideWidth * percentage / 100 / 2 );
                 int ShapeTop = (int)(pres.PageSetup.SlideHeight * percentage / 100 / 2 );
-                NetOffice.PowerPointApi.Shape shpButtonEdit = slide.Shapes.AddShape(MsoAutoShapeType.msoShapeRectangle, ShapeLeft, ShapeTop, (int)(pres.PageSetup.SlideWidth * (100-percentage) / 100), (int)(pres.PageSetup.SlideHeight * (100-percentage) / 100));
+                NetOffice.PowerPointApi.Shape shpPlaceholder = slide.Shapes.AddShape(MsoAutoShapeType.msoShapeRectangle, ShapeLeft, ShapeTop, (int)(pres.PageSetup.SlideWidth * (100-percentage) / 100), (int)(pres.PageSetup.SlideHeight * (100-percentage) / 100));
                 // Office RGB takes red in the low byte, while ToArgb puts blue there. For these
                 // grays, R, G and B are equal, so the order does not matter.
-                shpButtonEdit.Fill.ForeColor.RGB = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.LightGray).ToArgb();
-                shpButtonEdit.Line.ForeColor.RGB = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.DarkGray).ToArgb();
-                shpButtonEdit.Line.Weight = 2;
+                shpPlaceholder.Fill.ForeColor.RGB = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.LightGray).ToArgb();
+                shpPlaceholder.Line.ForeColor.RGB = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.DarkGray).ToArgb();
+                shpPlaceholder.Line.Weight = 2;
 
-                PPutils.AddNote(slide, this.txtURL.Text, shpButtonEdit);
+                PPutils.AddNote(slide, this.txtURL.Text, shpPlaceholder);
 
                 MessageBox.Show(msg);
             }

@@ -33,10 +33,10 @@ namespace Conferences
       }
       base.DefWndProc(ref m);
     }
-    public frmBrowserScript(string plURL)
+    public frmBrowserScript(string slideCode)
     {
       InitializeComponent();
-      pURL = plURL;
+      pURL = slideCode;
       webBrowser1.ScriptErrorsSuppressed = true;
     }
 
@@ -45,8 +45,8 @@ namespace Conferences
     /// </summary>
     private void frmBrowserScript_Load(object sender, EventArgs e)
     {
-      string exePath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-      webBrowser1.Url = new Uri(String.Format("file:///{0}/{1}", exePath, loadingFileName));
+      string addinFolder = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+      webBrowser1.Url = new Uri(String.Format("file:///{0}/{1}", addinFolder, loadingFileName));
       SetURL(pURL);
     }
 
@@ -82,8 +82,8 @@ namespace Conferences
         }
         else
         {
-          string exePath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-          webBrowser1.Url = new Uri(String.Format("file:///{0}/{1}", exePath, errorFileName));
+          string addinFolder = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+          webBrowser1.Url = new Uri(String.Format("file:///{0}/{1}", addinFolder, errorFileName));
         }
 
       }
