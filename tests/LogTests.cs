@@ -14,12 +14,12 @@ namespace Conferences.Tests
             File.Delete(logFile);
 
             Log.InitNLog(typeof(PPutils).Assembly, "16.0");
-            Log.LogErrorAll(new InvalidOperationException("broken job"));
+            Log.LogErrorAll(new InvalidOperationException("slide code lookup failed"));
             LogManager.Flush();
 
             string log = File.ReadAllText(logFile);
             Assert.Matches(@"Addin 1\.0\.0\.0 \(MSIL\) started in .+ \(x(64|86)\), PowerPoint 16\.0", log);
-            Assert.Contains("System.InvalidOperationException: broken job", log);
+            Assert.Contains("System.InvalidOperationException: slide code lookup failed", log);
         }
     }
 }
